@@ -11,9 +11,9 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace HotelIfc
+namespace Ifc
 {
-    public class Ifc
+    public class IfcSettings
     {
         // Global Var:
         public static string localPath = @"C:\HoRes8\Hotel\"; // Hotelcode/Path
@@ -36,6 +36,15 @@ namespace HotelIfc
         public static string hotelName = "";
         public static string bookingChannel = "4";
         public static string dnsTestName = "www.google.com";
+        public static string otaURL = "https://extranet.hotel-spider.com/shared/ota/2009A/"; // channel manager
+        public static string roomsRes = "1"; // rooms per reservation
+        public static string pricesRes = "1"; // prices per room
+        public static string personsRes = "1"; // contact persons per reservation
+        public static string confirmRes = "F"; // start ResCon.exe
+        public static string logFile = "";
+        public static string logFileActualMonth = "";
+        public static string settingsFile = "spider.config";
+        public static string ifcDLFolder = "";
 
         public static void setConfiguration()
         {
@@ -114,6 +123,21 @@ namespace HotelIfc
                         break;
                     case "DNSTest":
                         dnsTestName = tmpString[1];
+                        break;
+                    case "otaURL":
+                        if(!tmpString[1].Equals("")) otaURL = tmpString[1];
+                        break;
+                    case "RoomsRes":
+                        if(!tmpString[1].Equals("")) roomsRes = tmpString[1];
+                        break;
+                    case "PricesRes":
+                        if(!tmpString[1].Equals("")) pricesRes = tmpString[1];
+                        break;
+                    case "PersonsRes":
+                        if(!tmpString[1].Equals("")) personsRes = tmpString[1];
+                        break;
+                    case "ConfirmRes":
+                        if(!tmpString[1].Equals("")) confirmRes = tmpString[1];
                         break;
                 }
             }

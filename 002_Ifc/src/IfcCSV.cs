@@ -317,8 +317,8 @@ namespace Ifc
             DataSet dsFromXml = new DataSet();
             dsFromXml.ReadXml(tempXML + "_TEMP.xml");
             // The transformed table is handed to UpdateAvailSData together with the three choose
-            // values, and the whole returned DataSet is serialized.
-            DataSet dsAvailS = IfcDBF.UpdateAvailSData(dsFromXml.Tables[0], chooseA, chooseB, chooseC);
+            // values, and the whole returned table is serialized.
+            DataTable dsAvailS = IfcDBF.UpdateAvailSData(dsFromXml.Tables[0], chooseA, chooseB, chooseC);
             System.IO.StringWriter sWriter = new System.IO.StringWriter();
             dsAvailS.WriteXml(sWriter);
             messageXML = sWriter.ToString();
