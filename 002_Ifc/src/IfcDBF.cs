@@ -165,9 +165,9 @@ namespace Ifc
         private static string CheckEndOfMonth(string[] vonStr, string[] bisStr)
         {
             bool endOfMonth = false;
-            // Both arrays are the split "yyyy-MM-dd" values reversed by index use: [0] must be the
-            // day, [1] the month, [2] the year. The caller passes the split parts so that index 2
-            // is the day, which means this method's indices do not match the caller's layout.
+            // Both arrays are the caller's split "yyyy-MM-dd" values: [0] the year, [1] the month,
+            // [2] the day. The end date is read below as day, month, year, so it is reordered.
+            bisStr = new string[] { bisStr[2], bisStr[1], bisStr[0] };
             string setBacktoFirst = bisStr[0];
 
             if (bisStr[0] == "31")
