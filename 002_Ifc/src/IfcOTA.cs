@@ -1193,7 +1193,7 @@ namespace Ifc
             // temporary files.
             string mPath = IfcDBF.DLPath(IfcSettings.localPath);
             string response = null;
-            response = IfcNet.SendRQandGetRS(IfcOTAMessage.OTA_ReadRQ(), "https://extranet.hotel-spider.com/shared/ota/2009A/OTA_HotelResNotif.php", logFile);
+            response = IfcNet.SendRQandGetRS(IfcOTAMessage.OTA_ReadRQ(), IfcSettings.otaURL + "OTA_HotelResNotif.php", logFile);
             IfcLog.WriteLog(logFile, "Reservierungen abfragen.");
             // Both checks must pass. Any other result of RSSuccess, or a response without a
             // HotelReservations element, makes the method return false without writing files.
@@ -1257,7 +1257,7 @@ namespace Ifc
                         if (File.Exists(mPath + "reserv_S.csv"))
                         {
                             string line = IfcTools.GetColumns(mPath + "reserv_S.csv", logFile);
-                            IfcDBF.CreateDBFTableOleDb(mPath, line, tableColumns, logFile);
+                            IfcDBF.CreateDBFTableOleDb(mPath, "reserv_S", line, logFile);
                         }
                         else
                         {
