@@ -57,7 +57,7 @@ namespace Ifc
 
 
 
-            return true;
+            return false;
         }
         /// <summary>
         /// Die Funktion wandelt die per OTA_HotelRatePlan.asmx erhaltene XML Datei für die weitere Verarbeitung mit IFC um.
