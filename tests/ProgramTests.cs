@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Ifc;
 using Xunit;
 
@@ -58,6 +59,20 @@ namespace HotelIfc.Tests
                 Assert.Single(csv, l => l.StartsWith("ReceivedR"));
                 Assert.Equal(new[] { "R1001", "R1002", "R1001", "R1002" }, Column(pms, "SELECT * FROM reserv_S", "I_ResNumR"));
             }
+        }
+
+        [Fact]
+        public void Run_NoNewReservations_ImportsRateCodesOnly()
+        {
+            string pms = TestSupport.Pms();
+            Directory.CreateDirectory(pms + "data");
+            XDocument hotel = XDocument.Load(TestSupport.Bin + "data/HOTEL1.xml");
+            hotel.Root.Elements().Where(e => e.Name.LocalName == "HotelReservation").Remove();
+            hotel.Save(pms + "data/HOTEL1.xml");
+            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(pms + "data"))
+                Assert.Contains("Success, Preiscodes wurden importiert.", Run(pms, manager.Url));
+            Assert.True(File.Exists(pms + "dbf/rates_S.dbf"));
+            Assert.False(File.Exists(pms + "reserv_S.csv"));
         }
 
         [Fact]

@@ -48,10 +48,10 @@ namespace HotelIfc.Tests
         public readonly string Url;
         private readonly Process process;
 
-        public ChannelManagerStandIn()
+        public ChannelManagerStandIn(string dataFolder = "")
         {
             int port = TestSupport.FreePort();
-            process = Process.Start(new ProcessStartInfo("mono", "\"" + TestSupport.Bin + "ChannelManager.exe\" " + port)
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + TestSupport.Bin + "ChannelManager.exe\" " + port + " " + dataFolder)
             { UseShellExecute = false, RedirectStandardOutput = true });
             process.StandardOutput.ReadLine(); // it says so once it listens
             Url = "http://127.0.0.1:" + port + "/";
