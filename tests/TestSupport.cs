@@ -27,6 +27,17 @@ namespace HotelIfc.Tests
             return root;
         }
 
+        // the code names <Default>\IFC\internet\ too; on Linux only one spelling of the folder may exist
+        public static string UpperCaseIfcFolder()
+        {
+            string root = Pms();
+            Directory.Delete(root + "ifc", true);
+            IfcSettings.ifcPath = root + "IFC/internet/spider/";
+            IfcSettings.logFile = IfcSettings.ifcPath + "spider.Log";
+            Directory.CreateDirectory(IfcSettings.ifcPath);
+            return root + "IFC/internet/";
+        }
+
         public static string Log()
         {
             return File.Exists(IfcSettings.logFile) ? File.ReadAllText(IfcSettings.logFile) : "";
