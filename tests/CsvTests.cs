@@ -8,13 +8,6 @@ namespace HotelIfc.Tests
 {
     public class CsvTests
     {
-        static DataTable Table(string xml)
-        {
-            DataSet ds = new DataSet();
-            ds.ReadXml(new StringReader(xml));
-            return ds.Tables[0];
-        }
-
         static void Stylesheets()
         {
             Directory.CreateDirectory(IfcSettings.ifcPath + "xslt");
@@ -39,7 +32,7 @@ namespace HotelIfc.Tests
             Assert.Equal(5, checkedRows.Length);
             Assert.StartsWith("ra_pl_code", checkedRows[0]);
 
-            DataTable rooms = Table(IfcCSV.CsvToXML("Room", "ra_pl_code", "ro_typ_cod", "ra_ct_code", IfcSettings.logFile));
+            DataTable rooms = TestSupport.Table(IfcCSV.CsvToXML("Room", "ra_pl_code", "ro_typ_cod", "ra_ct_code", IfcSettings.logFile));
             Assert.Equal(new[] { "DZ 2026-02-27 2026-03-01", "EZ 2026-03-02 2026-03-02" },
                 rooms.Rows.Cast<DataRow>().Select(r => r["ro_typ_cod"] + " " + r["von"] + " " + r["bis"]));
         }
@@ -50,7 +43,7 @@ namespace HotelIfc.Tests
             TestSupport.Pms();
             Stylesheets();
             File.WriteAllText(IfcSettings.ifcPath + "xml/reserv_S.csv", "resnr,name\nR1,Weber\nR2,Müller\n");
-            DataTable resCon = Table(IfcCSV.CsvToXML("ResCon", IfcSettings.logFile));
+            DataTable resCon = TestSupport.Table(IfcCSV.CsvToXML("ResCon", IfcSettings.logFile));
             Assert.Equal("ResCon", resCon.TableName);
             Assert.Equal(new[] { "R1 Weber", "R2 Müller" }, resCon.Rows.Cast<DataRow>().Select(r => r["resnr"] + " " + r["name"]));
         }
@@ -132,7 +125,7 @@ namespace HotelIfc.Tests
                 + "<Table><ResNr>R2</ResNr><Zimmer>DZ</Zimmer><Name>Müller</Name></Table></SpiderData>";
             IfcXML.XmlToCSV(xml, pms + "plain.csv", false);
             IfcXML.XmlToCSV(xml, pms + "quoted.csv", true);
-            string header = string.Join(",", Table(xml).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            string header = string.Join(",", TestSupport.Table(xml).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("ResNr,Zimmer,Name", header);
             Assert.Equal(new[] { header, "R1,,Weber", "R2,DZ,Müller" }, File.ReadAllLines(pms + "plain.csv"));
             Assert.Equal(new[] { header, "\"R1\",\"\",\"Weber\"", "\"R2\",\"DZ\",\"Müller\"" }, File.ReadAllLines(pms + "quoted.csv"));

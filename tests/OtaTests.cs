@@ -16,13 +16,6 @@ namespace HotelIfc.Tests
             + "<SellableProducts><SellableProduct InvCode=\"DZ\" ID=\"7\"><GuestRoom><Description><Text>Doppelzimmer</Text></Description></GuestRoom></SellableProduct></SellableProducts>"
             + "</RatePlan></RatePlans>";
 
-        static DataTable Table(string xml)
-        {
-            DataSet ds = new DataSet();
-            ds.ReadXml(new StringReader(xml));
-            return ds.Tables[0];
-        }
-
         [Fact]
         public void Requests_CarryAccountAndHotelCode()
         {
@@ -43,11 +36,11 @@ namespace HotelIfc.Tests
         [Fact]
         public void ParseRatePlanXML_BothForms_OneRowPerSellableProduct()
         {
-            DataRow row = Table(IfcSettings.ParseRatePlanXML(RatePlans)).Rows.Cast<DataRow>().Single();
+            DataRow row = TestSupport.Table(IfcSettings.ParseRatePlanXML(RatePlans)).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "BAR", "Tagespreis", "CHF", "1", "Standard" }, row.ItemArray);
 
             string log = TestSupport.Pms() + "ota.log";
-            row = Table(IfcOTA.ParseRatePlanXML(RatePlans, log)).Rows.Cast<DataRow>().Single();
+            row = TestSupport.Table(IfcOTA.ParseRatePlanXML(RatePlans, log)).Rows.Cast<DataRow>().Single();
             Assert.Equal("BAR", row["ra_ratcode"]);
             Assert.Equal("EUR", row["ra_curency"]);
             Assert.Equal("7", row["ra_ratier"]);
@@ -62,7 +55,7 @@ namespace HotelIfc.Tests
             string xml = "<RatePlan RatePlanCode=\"BAR\" Start=\"2027-01-01\" End=\"2027-12-31\" CurrencyCode=\"EUR\">"
                 + "<RateDescription><Text>Standard</Text></RateDescription><Description><Text>Tagespreis</Text></Description>"
                 + "<SellableProduct InvCode=\"DZ\" InvType=\"ROOM\" IsRoom=\"true\"><GuestRoom><Description><Text>Doppelzimmer</Text></Description></GuestRoom></SellableProduct></RatePlan>";
-            DataRow row = Table(IfcOTA.ParseRatePlanXML_2(xml, "unused.log")).Rows[0];
+            DataRow row = TestSupport.Table(IfcOTA.ParseRatePlanXML_2(xml, "unused.log")).Rows[0];
             Assert.Equal("true", row["Ist_Zimmer"]);
             Assert.Equal("DZ", row["ZimmerID"]);
             Assert.Equal("2027-12-31", row["bis"]);
@@ -75,7 +68,7 @@ namespace HotelIfc.Tests
         public void ParseRoomsXML_OneRowPerGuestRoom()
         {
             string xml = "<GuestRooms><GuestRoom ID=\"DZ\" Quantity=\"12\" RoomTypeName=\"Doppel\" MaxOccupancy=\"3\" StandardOccupancy=\"2\" /></GuestRooms>";
-            DataRow row = Table(IfcOTA.ParseRoomsXML(xml, "unused.log")).Rows[0];
+            DataRow row = TestSupport.Table(IfcOTA.ParseRoomsXML(xml, "unused.log")).Rows[0];
             Assert.Equal(new object[] { "DZ", "12", "Doppel", "3", "2" }, row.ItemArray);
         }
 
@@ -96,7 +89,7 @@ namespace HotelIfc.Tests
             IfcSettings.roomsRes = "2";
             IfcSettings.pricesRes = "2";
             IfcSettings.personsRes = "2";
-            DataTable table = Table(IfcOTA.ParseReservationXML(Reservation(1), "unused.log"));
+            DataTable table = TestSupport.Table(IfcOTA.ParseReservationXML(Reservation(1), "unused.log"));
             IfcSettings.roomsRes = IfcSettings.pricesRes = IfcSettings.personsRes = "1";
             DataRow row = table.Rows[0];
             Assert.Equal("2027-01-01T10:00:00", row["ReceivedR"]);

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -36,6 +37,14 @@ namespace HotelIfc.Tests
             IfcSettings.logFile = IfcSettings.ifcPath + "spider.Log";
             Directory.CreateDirectory(IfcSettings.ifcPath);
             return root + "IFC/internet/";
+        }
+
+        // the first table of the XML, as DataSet.ReadXml infers it
+        public static DataTable Table(string xml)
+        {
+            DataSet ds = new DataSet();
+            ds.ReadXml(new StringReader(xml));
+            return ds.Tables[0];
         }
 
         public static string Log()
