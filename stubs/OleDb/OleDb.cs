@@ -119,10 +119,16 @@ namespace System.Data.OleDb
             return (CommandText ?? "").Trim().TrimEnd(';').Trim();
         }
 
+        // table X is the file X.dbf in the folder, whatever the case of its name; null when there is none
+        private string FindTable(string table)
+        {
+            return Directory.GetFiles(connection.Folder)
+                .FirstOrDefault(f => Path.GetFileName(f).Equals(table + ".dbf", StringComparison.OrdinalIgnoreCase));
+        }
+
         private string TableFile(string table)
         {
-            string file = Directory.GetFiles(connection.Folder)
-                .FirstOrDefault(f => Path.GetFileName(f).Equals(table + ".dbf", StringComparison.OrdinalIgnoreCase));
+            string file = FindTable(table);
             if (file == null)
                 throw new OleDbException("File '" + table + ".dbf' does not exist.");
             return file;
@@ -131,7 +137,7 @@ namespace System.Data.OleDb
         // column types: char(n) or C(n), N(n,d), D, L
         private void CreateTable(string table, string columns)
         {
-            if (Directory.GetFiles(connection.Folder).Any(f => Path.GetFileName(f).Equals(table + ".dbf", StringComparison.OrdinalIgnoreCase)))
+            if (FindTable(table) != null)
                 throw new OleDbException("File '" + table + ".dbf' already exists.");
             List<DbfField> fields = new List<DbfField>();
             foreach (string column in Regex.Split(columns, @",(?![^(]*\))"))
