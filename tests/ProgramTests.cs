@@ -76,6 +76,20 @@ namespace HotelIfc.Tests
         }
 
         [Fact]
+        public void Run_NoRatePlans_StillImportsReservations()
+        {
+            string pms = TestSupport.Pms();
+            Directory.CreateDirectory(pms + "data");
+            XDocument hotel = XDocument.Load(TestSupport.Bin + "data/HOTEL1.xml");
+            hotel.Root.Elements().Single(e => e.Name.LocalName == "RatePlans").RemoveNodes();
+            hotel.Save(pms + "data/HOTEL1.xml");
+            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(pms + "data"))
+                Assert.Contains("Success, Preiscodes wurden importiert.", Run(pms, manager.Url));
+            Assert.Equal(3, File.ReadAllLines(pms + "reserv_S.csv").Length);
+            Assert.Equal(new[] { "Müller", "Weber" }, Column(pms, "SELECT * FROM reserv_S", "I_suP"));
+        }
+
+        [Fact]
         public void Run_RefusedAccount_LogsErrorAndWritesNoTable()
         {
             string pms = TestSupport.Pms();

@@ -30,7 +30,7 @@ namespace Ifc
                 IfcSettings.DeleteDoubleElements(xmlFile);
                 DataSet dataSet = new DataSet();
                 dataSet.ReadXml(xmlFile);
-                if (IfcSettings.oleDb.Equals("T") && IfcSettings.rates.Equals("T"))
+                if (IfcSettings.oleDb.Equals("T") && IfcSettings.rates.Equals("T") && dataSet.Tables.Count > 0)
                 {
                     string dbfPath = IfcSettings.getPath(IfcSettings.localPath, "DBF");
                     if (!File.Exists(dbfPath + "rates_S.dbf"))
