@@ -36,6 +36,16 @@ namespace HotelIfc.Tests
                 .Cast<System.Data.DataRow>().Select(r => r[column].ToString()).ToArray();
         }
 
+        // a data folder for the channel-manager stand-in: its sample hotel, changed
+        static string HotelData(string pms, System.Action<XElement> change)
+        {
+            Directory.CreateDirectory(pms + "data");
+            XDocument hotel = XDocument.Load(TestSupport.Bin + "data/HOTEL1.xml");
+            change(hotel.Root);
+            hotel.Save(pms + "data/HOTEL1.xml");
+            return pms + "data";
+        }
+
         [Fact]
         public void Run_ImportsRateCodesAndReservations_SecondRunAppends()
         {
@@ -65,11 +75,7 @@ namespace HotelIfc.Tests
         public void Run_NoNewReservations_ImportsRateCodesOnly()
         {
             string pms = TestSupport.Pms();
-            Directory.CreateDirectory(pms + "data");
-            XDocument hotel = XDocument.Load(TestSupport.Bin + "data/HOTEL1.xml");
-            hotel.Root.Elements().Where(e => e.Name.LocalName == "HotelReservation").Remove();
-            hotel.Save(pms + "data/HOTEL1.xml");
-            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(pms + "data"))
+            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(HotelData(pms, hotel => hotel.Elements().Where(e => e.Name.LocalName == "HotelReservation").Remove())))
                 Assert.Contains("Success, Preiscodes wurden importiert.", Run(pms, manager.Url));
             Assert.True(File.Exists(pms + "dbf/rates_S.dbf"));
             Assert.False(File.Exists(pms + "reserv_S.csv"));
@@ -79,11 +85,7 @@ namespace HotelIfc.Tests
         public void Run_NoRatePlans_StillImportsReservations()
         {
             string pms = TestSupport.Pms();
-            Directory.CreateDirectory(pms + "data");
-            XDocument hotel = XDocument.Load(TestSupport.Bin + "data/HOTEL1.xml");
-            hotel.Root.Elements().Single(e => e.Name.LocalName == "RatePlans").RemoveNodes();
-            hotel.Save(pms + "data/HOTEL1.xml");
-            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(pms + "data"))
+            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(HotelData(pms, hotel => hotel.Elements().Single(e => e.Name.LocalName == "RatePlans").RemoveNodes())))
                 Assert.Contains("Success, Preiscodes wurden importiert.", Run(pms, manager.Url));
             Assert.Equal(3, File.ReadAllLines(pms + "reserv_S.csv").Length);
             Assert.Equal(new[] { "Müller", "Weber" }, Column(pms, "SELECT * FROM reserv_S", "I_suP"));
