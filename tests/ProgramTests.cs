@@ -10,14 +10,14 @@ namespace HotelIfc.Tests
     // HotelIfc.exe as its users run it: spider.config beside the exe, a PMS folder, the channel manager
     public class ProgramTests
     {
-        static string Run(string pms, string otaURL, string password = "demo-pass", string dnsTest = "localhost")
+        static string Run(string pms, string otaURL, string password = "demo-pass", string dnsTest = "localhost", string settings = "")
         {
             string exe = pms + "exe/";
             Directory.CreateDirectory(exe);
             foreach (string file in Directory.GetFiles(TestSupport.Bin).Where(f => f.EndsWith(".dll") || f.EndsWith("HotelIfc.exe")))
                 File.Copy(file, exe + Path.GetFileName(file), true);
             File.WriteAllText(exe + "spider.config", "localPath=" + pms + "\nitfcPath=" + pms + "ifc/internet/spider/\nOleDb=T\nRates=T\nReservations=T\n"
-                + "requestorID=spider-demo\nmessagePassword=" + password + "\nhotelCode=HOTEL1\nDNSTest=" + dnsTest + "\notaURL=" + otaURL + "\n");
+                + "requestorID=spider-demo\nmessagePassword=" + password + "\nhotelCode=HOTEL1\nDNSTest=" + dnsTest + "\notaURL=" + otaURL + "\n" + settings);
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "HotelIfc.exe\"") { UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process process = Process.Start(start))
@@ -89,6 +89,16 @@ namespace HotelIfc.Tests
                 Assert.Contains("Success, Preiscodes wurden importiert.", Run(pms, manager.Url));
             Assert.Equal(3, File.ReadAllLines(pms + "reserv_S.csv").Length);
             Assert.Equal(new[] { "Müller", "Weber" }, Column(pms, "SELECT * FROM reserv_S", "I_suP"));
+        }
+
+        [Fact]
+        public void Run_PasswordWithEqualSigns_IsSentWhole()
+        {
+            string pms = TestSupport.Pms();
+            XNamespace ota = "http://www.opentravel.org/OTA/2003/05";
+            using (ChannelManagerStandIn manager = new ChannelManagerStandIn(HotelData(pms, hotel => hotel.Element(ota + "RequestorID").SetAttributeValue("MessagePassword", "demo=pass=="))))
+                Assert.Contains("Success, Preiscodes wurden importiert.", Run(pms, manager.Url, "demo=pass=="));
+            Assert.Equal(3, File.ReadAllLines(pms + "reserv_S.csv").Length);
         }
 
         [Fact]

@@ -55,9 +55,9 @@ namespace Ifc
             StreamReader readConfig = new StreamReader(Application.StartupPath + @"\spider.config");
             while ((tmpLine = readConfig.ReadLine()) != null)
             {
-                // Splits at every '=', so a value containing '=' keeps only the part before the
-                // second '='. A line without '=' leaves tmpString[1] out of range and throws.
-                tmpString = tmpLine.Split(new char[] { '=' });
+                // Splits at the first '=' only, so a value may contain '='. A line without '='
+                // leaves tmpString[1] out of range and throws.
+                tmpString = tmpLine.Split(new char[] { '=' }, 2);
                 switch (tmpString[0])
                 {
                     case "localPath":
@@ -181,7 +181,7 @@ namespace Ifc
                 StreamReader readConfig = new StreamReader(configVBHoRes);
                 while ((tmpString = readConfig.ReadLine()) != null)
                 {
-                    fPathSplitted = tmpString.Split(new char[] { '=' });
+                    fPathSplitted = tmpString.Split(new char[] { '=' }, 2);
                     // Only a line whose key is exactly "Default" counts; if several are present
                     // the last one wins. The data folder is taken as its value plus \dbf\ and the
                     // log folder as its value plus \ifc\internet\spider\.

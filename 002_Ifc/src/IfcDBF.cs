@@ -47,12 +47,12 @@ namespace Ifc
             while ((dsZeile = meinStreamReader.ReadLine()) != null)
 
             {
-                teile = dsZeile.Split(new char[] { '=' });
+                teile = dsZeile.Split(new char[] { '=' }, 2);
 
                 if (teile[0] == "Default")
                 {
-                    // The rest of the line is taken as-is after the first '='. A value that itself
-                    // contains '=' is cut at the second '=', and spaces around '=' are kept.
+                    // The rest of the line is taken as-is after the first '=', and spaces around
+                    // '=' are kept.
                     zielVerzeichnis = teile[1] + "\\";
                 }
                 z++;
@@ -88,7 +88,7 @@ namespace Ifc
             while ((dsZeile = meinStreamReader.ReadLine()) != null)
 
             {
-                teile = dsZeile.Split(new char[] { '=' });
+                teile = dsZeile.Split(new char[] { '=' }, 2);
 
                 if (teile[0] == "Default")
                 {
