@@ -20,17 +20,22 @@ namespace HotelIfc.Tests
         public void Requests_CarryAccountAndHotelCode()
         {
             IfcSettings.requestorID = "user1";
-            IfcSettings.messagePassword = "pw1";
+            IfcSettings.messagePassword = "pw\"<&1";
             IfcSettings.hotelCode = "H42";
+            IfcSettings.companyName = "Müller & Söhne";
+            IfcSettings.hotelName = "Hotel \"See\"";
             XElement read = XElement.Parse(IfcOTAMessage.OTA_ReadRQ());
             Assert.Equal("OTA_ReadRQ", read.Name.LocalName);
             Assert.Equal("user1", (string)read.Descendants(Ota + "RequestorID").Single().Attribute("ID"));
-            Assert.Equal("pw1", (string)read.Descendants(Ota + "RequestorID").Single().Attribute("MessagePassword"));
+            Assert.Equal("pw\"<&1", (string)read.Descendants(Ota + "RequestorID").Single().Attribute("MessagePassword"));
+            Assert.Equal("Müller & Söhne", (string)read.Descendants(Ota + "CompanyName").Single());
             Assert.Equal("H42", (string)read.Descendants(Ota + "HotelReadRequest").Single().Attribute("HotelCode"));
 
             XElement rates = XElement.Parse(IfcSettings.OTA_HotelRatePlanRQ());
             Assert.Equal("user1", (string)rates.Descendants(Ota + "RequestorID").Single().Attribute("ID"));
             Assert.Equal("H42", (string)rates.Descendants(Ota + "HotelRef").Single().Attribute("HotelCode"));
+            Assert.Equal("Hotel \"See\"", (string)rates.Descendants(Ota + "HotelRef").Single().Attribute("HotelName"));
+            Assert.Equal("Müller & Söhne", (string)rates.Descendants(Ota + "CompanyName").Single());
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.IO;
+using System.Security;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -626,8 +627,7 @@ namespace Ifc
         // creates the rate plan request xml
         public static string OTA_HotelRatePlanRQ()
         {
-            // Values are inserted as they are, without XML escaping; a quote, & or < in the
-            // settings breaks the request.
+            // Values are XML-escaped, so a quote, & or < in the settings stays part of the value.
             string otaRatePlanRQ = "<OTA_HotelRatePlanRQ PrimaryLangID=\"en\" TimeStamp=\""+ TimeStamp() + "\"\r\n"
                                    + "    Target=\"Production\" Version=\"1.000\"\r\n" 
                                    + "    xmlns=\"http://www.opentravel.org/OTA/2003/05\"\r\n"
@@ -635,15 +635,15 @@ namespace Ifc
                                    + "    xsi:schemaLocation=\"http://www.opentravel.org/OTA/2003/05 OTA_HotelDescriptiveInfoRQ.xsd\">\r\n"
                                    + "    <POS>\r\n"
                                    + "        <Source>\r\n"
-                                   + "            <RequestorID ID=\"" + requestorID + "\" MessagePassword=\"" + messagePassword + "\" ID_Context=\"" + idContext + "\">\r\n" 
-                                   + "                <CompanyName>"+ companyName +"</CompanyName>\r\n"
+                                   + "            <RequestorID ID=\"" + SecurityElement.Escape(requestorID) + "\" MessagePassword=\"" + SecurityElement.Escape(messagePassword) + "\" ID_Context=\"" + SecurityElement.Escape(idContext) + "\">\r\n" 
+                                   + "                <CompanyName>"+ SecurityElement.Escape(companyName) +"</CompanyName>\r\n"
                                    + "            </RequestorID>\r\n" 
-                                   + "            <BookingChannel Type=\"" + bookingChannel + "\" />\r\n"
+                                   + "            <BookingChannel Type=\"" + SecurityElement.Escape(bookingChannel) + "\" />\r\n"
                                    + "        </Source>\r\n"
                                    + "    </POS>\r\n"
                                    + "    <RatePlans>\r\n"
                                    + "        <RatePlan>\r\n"
-                                   + "            <HotelRef HotelCode=\"" + hotelCode + "\" HotelName=\"" + hotelName + "\" />\r\n" 
+                                   + "            <HotelRef HotelCode=\"" + SecurityElement.Escape(hotelCode) + "\" HotelName=\"" + SecurityElement.Escape(hotelName) + "\" />\r\n" 
                                    + "        </RatePlan>\r\n"
                                    + "    </RatePlans>\r\n"
                                    + "</OTA_HotelRatePlanRQ>";
