@@ -50,8 +50,9 @@ namespace HotelIfc.Tests
             Assert.Equal("", IfcNet.RequestHTTPSData(url, IfcSettings.logFile));
             IfcNet.HTTPDataToFile(pms + "http.xml", url, IfcSettings.logFile);
             IfcNet.HTTPSDataToFile(pms + "https.xml", url, IfcSettings.logFile);
+            Assert.Equal("", IfcNet.SendRQandGetRS(IfcOTAMessage.OTA_ReadRQ(), url, IfcSettings.logFile));
             Assert.False(File.Exists(pms + "http.xml") || File.Exists(pms + "https.xml"));
-            Assert.Equal(4, File.ReadAllLines(IfcSettings.logFile).Length);
+            Assert.Equal(5, File.ReadAllLines(IfcSettings.logFile).Length);
         }
 
         [Fact]

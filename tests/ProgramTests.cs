@@ -119,7 +119,7 @@ namespace HotelIfc.Tests
         public void Run_FailingConnectionCheck_LogsAndSendsNothing()
         {
             string pms = TestSupport.Pms();
-            // nothing listens at this address: a request would end the run with an exception
+            // nothing listens at this address
             string log = Run(pms, "http://127.0.0.1:" + TestSupport.FreePort() + "/", dnsTest: "nohost.invalid");
             Assert.Contains("Error, Keine Verbindung zu nohost.invalid", log);
             Assert.Single(log.Trim().Split('\n'));

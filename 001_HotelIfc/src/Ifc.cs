@@ -339,24 +339,24 @@ namespace Ifc
             // SOAP 1.2 content type; the body is posted as written with no SOAPAction header.
             request.ContentType = "application/soap+xml;";
             request.Method = "POST";
-            using (Stream memStream = request.GetRequestStream())
+            try
             {
-                using (StreamWriter sw = new StreamWriter(memStream))
+                using (Stream memStream = request.GetRequestStream())
                 {
-                    try
+                    using (StreamWriter sw = new StreamWriter(memStream))
                     {
                         sw.Write(soap);
                     }
-                    catch (WebException e)
-                    {
-                        MessageBox.Show("Eine Verbindung mit dem Internet konnte nicht aufgebaut werden. Fehler: " + e, "Hotel-Spider - Fehlermeldung!");
-                        CloseApplication();
-                    }
                 }
             }
+            catch (WebException e)
+            {
+                MessageBox.Show("Eine Verbindung mit dem Internet konnte nicht aufgebaut werden. Fehler: " + e, "Hotel-Spider - Fehlermeldung!");
+                CloseApplication();
+            }
 
-            // The response and its stream are not disposed here; a non-success HTTP status makes
-            // GetResponse throw WebException, which is not caught in this method.
+            // A non-success HTTP status makes GetResponse throw WebException, which is not caught
+            // in this method.
             WebResponse response = request.GetResponse();
             Stream responseStream = response.GetResponseStream();
             XmlTextReader xmlReader = new XmlTextReader(responseStream);
@@ -375,6 +375,11 @@ namespace Ifc
             {
                 MessageBox.Show("Beim Empfang der Preiscodes von Hotel-Spider ist ein Fehler aufgetreten. Bitte versuchen sie es später erneut. Wenn das Problem weiterhin auftritt, dann wenden sie sich bitte an den Support. RuntimeError: " + e, "Hotel-Spider - Fehlermeldung!");
                 CloseApplication();
+            }
+            finally
+            {
+                xmlReader.Close();
+                response.Close();
             }
             return soapResponse2.ToString();
         }

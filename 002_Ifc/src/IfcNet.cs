@@ -165,29 +165,27 @@ namespace Ifc
         public static string SendRQandGetRS(string soap, string uri, string logFile)
         {
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            // Nothing in this method is caught except as shown. GetRequestStream and GetResponse
-            // can throw WebException to the caller.
+            // Nothing in this method is caught except as shown. A server that cannot be reached
+            // is logged and gives ""; GetResponse can throw WebException to the caller.
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(uri);
             // SOAP 1.2 content type, given without a charset or action parameter.
             request.ContentType = "application/soap+xml;";
             request.Method = "POST";
 
-            using (Stream requestStream = request.GetRequestStream())
+            try
             {
-                using (StreamWriter stOut = new StreamWriter(requestStream))
+                using (Stream requestStream = request.GetRequestStream())
                 {
-                    try
+                    using (StreamWriter stOut = new StreamWriter(requestStream))
                     {
-                        // Write buffers into the stream, so network errors show up when it is
-                        // disposed, outside this catch.
                         stOut.Write(soap);
                     }
-                    catch (WebException ex)
-                    {
-                        IfcLog.WriteLog(logFile, ex);
-                        return "";
-                    }
                 }
+            }
+            catch (WebException ex)
+            {
+                IfcLog.WriteLog(logFile, ex);
+                return "";
             }
 
             WebResponse response = request.GetResponse();
@@ -212,6 +210,11 @@ namespace Ifc
             {
                 IfcLog.WriteLog(logFile, ex);
                 return "";
+            }
+            finally
+            {
+                reader.Close();
+                response.Close();
             }
 
             return builder.ToString();
