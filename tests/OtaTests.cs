@@ -107,11 +107,10 @@ namespace HotelIfc.Tests
         }
 
         [Fact]
-        public void ParseReservationXML_MoreRoomsThanNumerals_LogsAndKeepsWhatWasWritten()
+        public void ParseReservationXML_MoreRoomsThanNumerals_LogsAndGivesEmpty()
         {
             string log = TestSupport.Pms() + "ota.log";
-            string xml = IfcOTA.ParseReservationXML(Reservation(32), log);
-            Assert.Contains("<XXXI_ID_Z>DZ</XXXI_ID_Z>", xml);
+            Assert.Equal("", IfcOTA.ParseReservationXML(Reservation(32), log));
             Assert.Contains("mehr Eintraege als unterstuetzt", File.ReadAllText(log));
         }
 

@@ -102,6 +102,16 @@ namespace HotelIfc.Tests
         }
 
         [Fact]
+        public void Run_MoreRoomsThanSupported_LogsAndWritesNoReservations()
+        {
+            string pms = TestSupport.Pms();
+            using (ChannelManagerStandIn manager = new ChannelManagerStandIn())
+                Assert.Contains("mehr Eintraege als unterstuetzt", Run(pms, manager.Url, settings: "RoomsRes=32\n"));
+            Assert.False(File.Exists(pms + "reserv_S.csv"));
+            Assert.False(File.Exists(pms + "reserv_S.dbf"));
+        }
+
+        [Fact]
         public void Run_RefusedAccount_LogsErrorAndWritesNoTable()
         {
             string pms = TestSupport.Pms();

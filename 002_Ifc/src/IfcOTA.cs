@@ -421,7 +421,7 @@ namespace Ifc
         /// </summary>
         /// <param name="xmlString">Enthaelt die zu parsende XML.</param>
         /// <param name="logFile">Pfad der Fehlerlogdatei.</param>
-        /// <returns>Gibt die umgewandelte XML als String zurück.</returns>
+        /// <returns>Gibt die umgewandelte XML als String zurück, bei zu vielen Eintraegen einen leeren String.</returns>
         public static string ParseReservationXML(string xmlString, string logFile)
         {
             StringBuilder sb = new StringBuilder();
@@ -433,7 +433,7 @@ namespace Ifc
             // The table keeps "Null" at index 0 so a counter that is incremented before use gives
             // "I" for the first room, rate, guest ID or contact person. The highest usable index
             // is 31. Any counter or configured limit above 31 throws an IndexOutOfRangeException,
-            // which is caught below and ends the conversion with the rows written so far.
+            // which is caught below and ends the conversion with an empty string.
             string[] romanNumbers = new string[] { "Null", "I", "II", "III", "IV", "V", "VI", "VII", "VIII", "IX", "X", "XI", "XII", "XIII", "XIV", "XV", "XVI", "XVII", "XVIII", "XIX", "XX", "XXI", "XXII", "XXIII", "XXIV", "XXV", "XXVI", "XXVII", "XXVIII", "XXIX", "XXX", "XXXI" };
             bool isGGA = false;
             bool isRoomDescription = false;
@@ -1072,9 +1072,10 @@ namespace Ifc
                     catch (IndexOutOfRangeException e)
                     {
                         // An IndexOutOfRangeException here means a counter or configured limit
-                        // passed the last entry of romanNumbers. The partial XML in the builder is
-                        // still returned to the caller.
+                        // passed the last entry of romanNumbers. The partial XML is dropped, so no
+                        // truncated reservation reaches the caller.
                         IfcLog.WriteLog(logFile, "Die Reservierung enthaelt mehr Eintraege als unterstuetzt werden. RuntimeError: " + e.Message);
+                        return "";
                     }
                 }
             }
@@ -1202,8 +1203,12 @@ namespace Ifc
                 //Es liegen neue Reservierungen vor, weiter zu der CSV Datei.
                 response = IfcXML.MakeXmlValid(response, "OnlineData");
                 // Reservations.xml is written first because the CSV conversion and the DataSet
-                // below both read it back from disk.
-                File.WriteAllText(IfcSettings.ifcPath + "Reservations.xml", ParseReservationXML(response, logFile));
+                // below both read it back from disk. A reservation that could not be converted
+                // whole writes nothing.
+                string reservationsXML = ParseReservationXML(response, logFile);
+                if (reservationsXML.Equals(""))
+                    return false;
+                File.WriteAllText(IfcSettings.ifcPath + "Reservations.xml", reservationsXML);
                 if (File.Exists(mPath + "reserv_S.csv"))
                 {
                     // Commas in the data are replaced by semicolons before the CSV conversion, so
