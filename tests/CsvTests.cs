@@ -46,6 +46,14 @@ namespace HotelIfc.Tests
             DataTable resCon = TestSupport.Table(IfcCSV.CsvToXML("ResCon", IfcSettings.logFile));
             Assert.Equal("ResCon", resCon.TableName);
             Assert.Equal(new[] { "R1 Weber", "R2 Müller" }, resCon.Rows.Cast<DataRow>().Select(r => r["resnr"] + " " + r["name"]));
+
+            // a failing stylesheet gives "", not the output of the run before
+            File.WriteAllText(IfcSettings.ifcPath + "xslt/CsvResCon.xslt", "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">"
+                + "<xsl:template match=\"/\"><xsl:unbekannt /></xsl:template></xsl:stylesheet>");
+            Assert.Equal("", IfcCSV.CsvToXML("ResCon", IfcSettings.logFile));
+            File.Delete(IfcSettings.ifcPath + "xslt/CsvResCon.xslt");
+            Assert.Equal("", IfcCSV.CsvToXML("ResCon", IfcSettings.logFile));
+            Assert.Contains("xslt\\CsvResCon.xslt", TestSupport.Log());
         }
 
         [Fact]

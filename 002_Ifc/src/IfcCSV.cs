@@ -163,7 +163,8 @@ namespace Ifc
         #region Reservations Information
         /// <summary>
         /// Reads reserv_S.csv from the xml folder and returns the first table of the transformed
-        /// result as XML text. It returns an empty string when the CSV has no data rows.
+        /// result as XML text. It returns an empty string when the CSV has no data rows, or when
+        /// the stylesheet is missing or fails.
         /// </summary>
         public static string CsvToXML(string elementName, string logFile)
         {
@@ -205,7 +206,7 @@ namespace Ifc
                         else
                         {
                             IfcLog.WriteLog(logFile, "Folgende Datei fehlt: " + IfcSettings.ifcPath + "xslt\\CsvResCon.xslt");
-                            messageXML = "";
+                            return "";
                         }
                     }
 
@@ -215,7 +216,7 @@ namespace Ifc
                 catch (XsltException e)
                 {
                     IfcLog.WriteLog(logFile, e);
-                    messageXML = "";
+                    return "";
                 }
 
                 //Prepare for rename root element               
