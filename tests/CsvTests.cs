@@ -26,14 +26,15 @@ namespace HotelIfc.Tests
                 "BAR,DZ,1,2026-02-28,5,True,F,F",
                 "BAR,DZ,1,2026-03-01,5,.T.,F,F",
                 "BAR,EZ,1,2026-03-02,3,T,F,F",
-                "BAR,EZ,1,2026-03-05,3,F,T,F"));
+                "BAR,EZ,1,2026-03-05,3,F,T,F",
+                "BAR,EZ,1,2026-04-03,3,T,F,F"));
             IfcCSV.CheckCSVAvailS("Room");
             string[] checkedRows = File.ReadAllLines(IfcSettings.ifcPath + "xml/avail_S_checked.csv");
-            Assert.Equal(5, checkedRows.Length);
+            Assert.Equal(6, checkedRows.Length);
             Assert.StartsWith("ra_pl_code", checkedRows[0]);
 
             DataTable rooms = TestSupport.Table(IfcCSV.CsvToXML("Room", "ra_pl_code", "ro_typ_cod", "ra_ct_code", IfcSettings.logFile));
-            Assert.Equal(new[] { "DZ 2026-02-27 2026-03-01", "EZ 2026-03-02 2026-03-02" },
+            Assert.Equal(new[] { "DZ 2026-02-27 2026-03-01", "EZ 2026-03-02 2026-03-02", "EZ 2026-04-03 2026-04-03" },
                 rooms.Rows.Cast<DataRow>().Select(r => r["ro_typ_cod"] + " " + r["von"] + " " + r["bis"]));
         }
 

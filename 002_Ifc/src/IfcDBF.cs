@@ -260,14 +260,16 @@ namespace Ifc
                     // Ende des Monats: Format und Tag überpüfen
                     vonPZeit[2] = CheckEndOfMonth(vonAZeit, vonPZeit);
                 // Merges only when all three key columns are equal, fewer than six merges have
-                // been made, and the day is exactly one more than the previous end day. Example:
-                // previous bis 2024-05-10 and von 2024-05-11 merge. 2024-05-12 after 2024-05-10
-                // does not.
+                // been made, the year is the same, the month is the same unless the previous end
+                // was a month end, and the day is exactly one more than the previous end day.
+                // Example: previous bis 2024-05-10 and von 2024-05-11 merge. 2024-05-12 after
+                // 2024-05-10 does not, nor does 2024-06-11.
                 if (
                         dtNew.Rows[i][chooseA].Equals(dtNew.Rows[i - 1][chooseA]) &&
                         dtNew.Rows[i][chooseB].Equals(dtNew.Rows[i - 1][chooseB]) &&
                         dtNew.Rows[i][chooseC].Equals(dtNew.Rows[i - 1][chooseC]) &&
                         counter <= 5 &&
+                        vonAZeit[0] == vonPZeit[0] && (vonAZeit[1] == vonPZeit[1] || vonPZeit[2] == "00") &&
                         (Convert.ToInt16(vonAZeit[2]) == Convert.ToInt16(vonPZeit[2]) + 1)
                    )
                 {
