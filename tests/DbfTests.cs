@@ -86,7 +86,7 @@ namespace HotelIfc.Tests
             IfcSettings.vfp = "F";
             Assert.False(IfcDBF.CreateDBFTableOleDb(dbf, "neu", "name C(20)", log));
             Assert.False(IfcDBF.DataSetIntoDBF(dbf, "gaeste", ds, "name", log));
-            Assert.Throws<InvalidOperationException>(() => IfcDBF.ReadOleDbTable(dbf, "SELECT * FROM gaeste", log));
+            Assert.Null(IfcDBF.ReadOleDbTable(dbf, "SELECT * FROM gaeste", log));
             Assert.Equal(3, File.ReadAllLines(log).Count(l => l.Contains("spider.config einen Datenbanktreiber")));
             Assert.False(File.Exists(dbf + "neu.dbf"));
         }
@@ -107,6 +107,7 @@ namespace HotelIfc.Tests
 
             Assert.Contains("<ro_typ_cod>EZ</ro_typ_cod>", IfcDBF.ReadOleDbAsXML("SELECT * FROM avail_s", root, "Room", log));
             Assert.Equal("", IfcDBF.ReadOleDbAsXML("SELECT * FROM avail_s WHERE ro_typ_cod = 'SU'", root, "Room", log));
+            Assert.Equal("", IfcDBF.ReadOleDbAsXML("SELECT * FROM fehlt", root, "Room", log));
             Assert.Contains("keine DBF-Daten", TestSupport.Log());
 
             // the short form reads the tables beside the program

@@ -533,10 +533,8 @@ namespace Ifc
             else
             {
                 IfcLog.WriteLog(logFile, "Wählen sie in der Konfigurationsdatei " + IfcSettings.settingsFile + " einen Datenbanktreiber aus (=T).");
-                // With no driver selected, dData is null and strConn is empty. The Open call that
-                // follows then fails with an exception other than OleDbException, which is not
-                // caught.
-                dData = null;
+                // With no driver selected there is no connection to open; callers get null.
+                return null;
             }
 
             using (OleDbConnection connect = new OleDbConnection(strConn))
@@ -557,8 +555,7 @@ namespace Ifc
                         catch (OleDbException ex)
                         {
                             IfcLog.WriteLog(logFile, ex);
-                            // Callers get null on any OLE DB error. The ReadOleDbAsXML overloads
-                            // index into the result straight away without checking.
+                            // Callers get null on any OLE DB error.
                             dData = null;
                         }
                         finally
@@ -587,8 +584,9 @@ namespace Ifc
             // Always reads from IfcSettings.ifcDLFolder, whatever folder the query was built for.
             ds = ReadOleDbTable(IfcSettings.ifcDLFolder, qStrAvail, logFile);
 
-            // Any empty result is logged and returns "" rather than an empty XML document.
-            if (ds.Tables[0].Rows.Count == 0)
+            // A failed query or an empty result is logged and returns "" rather than an empty XML
+            // document.
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
             {
                 IfcLog.WriteLog(logFile, "Die Hotel-Schnittstelle hat keine DBF-Daten erhalten.");
                 strXML = "";
@@ -627,7 +625,7 @@ namespace Ifc
             // Reads from the program's base folder. The query must name tables found there.
             ds = ReadOleDbTable(AppDomain.CurrentDomain.BaseDirectory, qStr, logFile);
 
-            if (ds.Tables[0].Rows.Count == 0)
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
             {
                 IfcLog.WriteLog(logFile, "Die Hotel-Schnittstelle hat keine DBF-Daten erhalten.");
                 strXML = "";
@@ -652,7 +650,7 @@ namespace Ifc
 
             ds = ReadOleDbTable(dbfDirectory, qStr, logFile);
 
-            if (ds.Tables[0].Rows.Count == 0)
+            if (ds == null || ds.Tables[0].Rows.Count == 0)
             {
                 IfcLog.WriteLog(logFile, "Die Hotel-Schnittstelle hat keine DBF-Daten erhalten.");
                 strXML = "";
