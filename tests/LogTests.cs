@@ -82,7 +82,7 @@ namespace HotelIfc.Tests
         {
             TestSupport.Pms();
             Assert.True(IfcLog.WriteOTALog("<RS><Success /></RS>", "Verfügbarkeiten", "unused.log"));
-            Assert.True(IfcLog.WriteOTALog("<RS><Errors><Error>Hotel unbekannt</Error></Errors></RS>", "Preise", "unused.log"));
+            Assert.False(IfcLog.WriteOTALog("<RS><Errors><Error>Hotel unbekannt</Error></Errors></RS>", "Preise", "unused.log"));
             Assert.False(IfcLog.WriteOTALog(null, "Preise", "unused.log"));
             string[] lines = File.ReadAllLines(IfcSettings.logFile);
             Assert.EndsWith(", Success, Verfügbarkeiten", lines[0]);

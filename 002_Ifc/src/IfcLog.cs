@@ -101,9 +101,8 @@ namespace Ifc
             }
             else
                 return false;
-            // Returns true for any readable XML, with or without Success. Only a parse error gives
-            // false.
-            return true;
+            // Returns true only when a Success element was found.
+            return !cont;
         }
 
         public static bool WriteDataLog(string csvString, string fileName, string logFile)
