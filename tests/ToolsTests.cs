@@ -78,7 +78,7 @@ namespace HotelIfc.Tests
             string file = TestSupport.Pms() + "a.txt";
             File.WriteAllLines(file, new[] { "a", "b", "c" });
             IfcTools.RemoveLineFromTxtFile(file, 2);
-            Assert.Equal(new[] { "a", "c", "" }, File.ReadAllLines(file));
+            Assert.Equal(new[] { "a", "c" }, File.ReadAllLines(file));
         }
 
         [Fact]

@@ -75,9 +75,9 @@ namespace Ifc
 
                 foreach (CultureInfo culture in cultures)
                 {
-                    // RegionInfo is built from each specific culture's LCID, so a region is found
+                    // RegionInfo is built from each specific culture's name, so a region is found
                     // only if some installed culture maps to it.
-                    var region = new RegionInfo(culture.LCID);
+                    var region = new RegionInfo(culture.Name);
                     if (region.TwoLetterISORegionName.ToUpper() == name.ToUpper())
                         return region.NativeName;
                 }
@@ -88,7 +88,7 @@ namespace Ifc
 
                 foreach (CultureInfo culture in cultures)
                 {
-                    var region = new RegionInfo(culture.LCID);
+                    var region = new RegionInfo(culture.Name);
                     if (region.ThreeLetterISORegionName.ToUpper() == name.ToUpper())
                         return region.NativeName;
                 }
@@ -106,7 +106,7 @@ namespace Ifc
 
                 foreach (CultureInfo culture in cultures)
                 {
-                    var region = new RegionInfo(culture.LCID);
+                    var region = new RegionInfo(culture.Name);
                     if (region.TwoLetterISORegionName.ToUpper() == name.ToUpper())
                         return region.ThreeLetterISORegionName;
                 }
@@ -117,7 +117,7 @@ namespace Ifc
 
                 foreach (CultureInfo culture in cultures)
                 {
-                    var region = new RegionInfo(culture.LCID);
+                    var region = new RegionInfo(culture.Name);
                     if (region.ThreeLetterISORegionName.ToUpper() == name.ToUpper())
                         return region.TwoLetterISORegionName;
                 }
@@ -136,7 +136,7 @@ namespace Ifc
 
             foreach (CultureInfo culture in cultures)
             {
-                var region = new RegionInfo(culture.LCID);
+                var region = new RegionInfo(culture.Name);
                 if (region.ThreeLetterISORegionName.ToUpper() == name)
                     return region.TwoLetterISORegionName;
             }
@@ -166,9 +166,8 @@ namespace Ifc
             if (File.Exists(fileName))
             {
                 var output = new StreamWriter(fileName);
-                // WriteLine adds one more newline after the content, which already ends in one, so
-                // each call grows the file by an empty line.
-                output.WriteLine(fileContent);
+                // The content already ends in a newline.
+                output.Write(fileContent);
                 output.Close();
             }
 
