@@ -416,13 +416,13 @@ namespace Ifc
 
         #region Check the bookingNumbers
         /// <summary>
-        /// Returns an array of 400 slots, each starting as a single space. The booking numbers
-        /// confirmed in this run fill it from the front, in input order. Numbers with no matching
-        /// file are skipped silently.
+        /// Returns an array of 400 slots, or of one slot a booking number when more are given,
+        /// each starting as a single space. The booking numbers confirmed in this run fill it from
+        /// the front, in input order. Numbers with no matching file are skipped silently.
         /// </summary>
         public static string[] CheckBookingNumbers(string directory, string[] bookingNumbersArr)
         {            
-            string[] stringList = new string[400];
+            string[] stringList = new string[Math.Max(400, bookingNumbersArr.Length)];
             int countNoZeros = 0;
 
             for (int i = 0; i < stringList.Length; i++)
@@ -553,17 +553,19 @@ namespace Ifc
             }
             // Message.txt is overwritten each time, so it only ever holds the latest incomplete
             // record.
-            System.IO.File.WriteAllText(IfcSettings.ifcPath + "Message.txt", "ACHTUNG! Folgende Reservierung ist nicht vollständig: " + Environment.NewLine + "Buchungsnummer: " + resArray[70] + " " + resArray[42] + Environment.NewLine + "Firma: " + resArray[31] + Environment.NewLine + "Name: " + resArray[72] + " " + resArray[33] + Environment.NewLine + "Ankunft: " + resArray[29] + Environment.NewLine + Environment.NewLine + gap + " nicht forhanden!" + Environment.NewLine + Environment.NewLine + "Bitte überprüfen sie ihre Emails.");
+            System.IO.File.WriteAllText(IfcSettings.ifcPath + "Message.txt", "ACHTUNG! Folgende Reservierung ist nicht vollständig: " + Environment.NewLine + "Buchungsnummer: " + resArray[70] + " " + resArray[42] + Environment.NewLine + "Firma: " + resArray[31] + Environment.NewLine + "Name: " + resArray.ElementAtOrDefault(72) + " " + resArray[33] + Environment.NewLine + "Ankunft: " + resArray[29] + Environment.NewLine + Environment.NewLine + gap + " nicht forhanden!" + Environment.NewLine + Environment.NewLine + "Bitte überprüfen sie ihre Emails.");
 
 
             // The message tool is started only if it exists. The two-second pause runs only in
             // that case and happens before the next booking is processed.
             if (System.IO.File.Exists(IfcSettings.ifcPath + "IfcMessage.exe"))
             {
-                Process p = new Process();
-                p.StartInfo.FileName = IfcSettings.ifcPath + "IfcMessage.exe";
-                p.Start();
-                System.Threading.Thread.Sleep(2000);
+                using (Process p = new Process())
+                {
+                    p.StartInfo.FileName = IfcSettings.ifcPath + "IfcMessage.exe";
+                    p.Start();
+                    System.Threading.Thread.Sleep(2000);
+                }
             }
         }
 
