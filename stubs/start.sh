@@ -7,7 +7,7 @@ set -u
 cd "$(dirname "$0")/.."
 dotnet build -nologo -v q >/dev/null || { echo "build failed: run dotnet build" >&2; exit 1; }
 mkdir -p run
-cp -r 001_HotelIfc/bin/Debug/net48/. run/
+cp -r Ifc/bin/Debug/net48/. run/
 if [ ! -d run/PMS ]; then
   cp -r stubs/PMS run/PMS
   sed -i "s#^Default=.*#Default=$PWD/run/PMS#" run/PMS/CONFIG.FPW
