@@ -172,7 +172,6 @@ namespace Ifc
         // return null if not found
         public static string getPath(string configPath, string kindOfPath)
         {
-            int tmpLine = 0;
             string filePath = null;
             string[] fPathSplitted = null;
             string tmpString = null;
@@ -199,7 +198,6 @@ namespace Ifc
                             filePath = fPathSplitted[1] + @"\ifc\internet\spider\";
                         }
                     }
-                    tmpLine++;
                 }
                 readConfig.Close();
             }
@@ -237,8 +235,7 @@ namespace Ifc
             {
                 // Last() throws InvalidOperationException on an empty log file.
                 string LastLine = File.ReadLines(logFile).Last();
-                string[] lastLSplitted = null;
-                lastLSplitted = LastLine.Split(new char[] { ',' });
+                string[] lastLSplitted = LastLine.Split(new char[] { ',' });
                 // Only when the last entry already has the same status and message are the last
                 // minusLastLines lines removed and one fresh entry appended, so repeated runs keep
                 // one current line instead of many.
@@ -264,8 +261,7 @@ namespace Ifc
                 string LastLine = allLines[allLines.Length - 2];
                 if (LastLine.Contains(','))
                 {
-                    string[] lastLSplitted = null;
-                    lastLSplitted = LastLine.Split(new char[] { ',' });
+                    string[] lastLSplitted = LastLine.Split(new char[] { ',' });
                     if (lastLSplitted.Length > 2)
                     {
                         // Both columns are compared after trimming, because WriteLog separates
@@ -326,8 +322,8 @@ namespace Ifc
         public static void DeleteDoubleElements(string file)
         {
             XDocument doc = XDocument.Load(file);
-            XDocument doc2 = new XDocument(FilterDuplicates(doc.Nodes()));
-            doc2.Save(file);
+            XDocument filteredDoc = new XDocument(FilterDuplicates(doc.Nodes()));
+            filteredDoc.Save(file);
             // Removes the first line of the saved file, which XDocument.Save writes as the XML
             // declaration, so the content can later be wrapped by MakeXmlValid.
             prepaireXMLforString(file);
@@ -341,9 +337,9 @@ namespace Ifc
             request.Method = "POST";
             try
             {
-                using (Stream memStream = request.GetRequestStream())
+                using (Stream requestStream = request.GetRequestStream())
                 {
-                    using (StreamWriter sw = new StreamWriter(memStream))
+                    using (StreamWriter sw = new StreamWriter(requestStream))
                     {
                         sw.Write(soap);
                     }
@@ -360,7 +356,7 @@ namespace Ifc
             WebResponse response = request.GetResponse();
             Stream responseStream = response.GetResponseStream();
             XmlTextReader xmlReader = new XmlTextReader(responseStream);
-            StringBuilder soapResponse2 = new StringBuilder();
+            StringBuilder soapResponse = new StringBuilder();
 
             try
             {
@@ -368,7 +364,7 @@ namespace Ifc
                 {
                     // ReadOuterXml moves the reader past the current node, so the following Read()
                     // can skip a sibling; the result is a list of top-level nodes, one per line.
-                    soapResponse2.AppendLine(xmlReader.ReadOuterXml());
+                    soapResponse.AppendLine(xmlReader.ReadOuterXml());
                 }
             }
             catch (XmlException e)
@@ -381,7 +377,7 @@ namespace Ifc
                 xmlReader.Close();
                 response.Close();
             }
-            return soapResponse2.ToString();
+            return soapResponse.ToString();
         }
 
         /// <summary>
@@ -391,7 +387,7 @@ namespace Ifc
         {
             try
             {
-                IPHostEntry hostEntry = Dns.GetHostEntry(checkSite);
+                Dns.GetHostEntry(checkSite);
                 return true;
             }
             catch { return false; }
@@ -399,8 +395,8 @@ namespace Ifc
 
         public static string RSSuccess(string xmlString)
         {
-            bool swDNSInstructions = true;
-            var soapResult3 = "";
+            bool isRunning = true;
+            string value = "";
             if (xmlString != null)
             {
                 using (XmlReader reader = System.Xml.XmlReader.Create(new System.IO.StringReader(xmlString)))
@@ -409,7 +405,7 @@ namespace Ifc
                     {
                         // The non-short-circuit & still calls Read() once more after Success is
                         // found; the loop then stops without inspecting that node.
-                        while (reader.Read() & swDNSInstructions)
+                        while (reader.Read() & isRunning)
                         {
 
                             // Success ends the scan and is returned. Otherwise the result is the
@@ -418,33 +414,33 @@ namespace Ifc
                             if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("Success"))
 
                             {
-                                soapResult3 = reader.Name;
-                                swDNSInstructions = false;
+                                value = reader.Name;
+                                isRunning = false;
                             }
                             else
                             {
                                 if (reader.NodeType == XmlNodeType.Element && reader.Name.Equals("Error"))
                                 {
-                                    soapResult3 = reader.Name;
+                                    value = reader.Name;
                                 }
                                 if (reader.NodeType == XmlNodeType.Text)
                                 {
 
                                     // For a text node Name is empty, so the result is just the
                                     // text value.
-                                    soapResult3 = reader.Name + reader.Value;
+                                    value = reader.Name + reader.Value;
                                 }
                             }
                         }
                     }
                     catch (XmlException e)
                     {
-                        MessageBox.Show("Aktueller Preiscode wurde nicht aktuallisiert. Bitte versuchen sie es später erneut. Wenn das Problem weiterhin auftritt, dann wenden sie sich bitte an den Support. RuntimeError: " + e + "SpiderRates-Meldung: " + soapResult3, "Hotel-Spider - Fehlermeldung!");
+                        MessageBox.Show("Aktueller Preiscode wurde nicht aktuallisiert. Bitte versuchen sie es später erneut. Wenn das Problem weiterhin auftritt, dann wenden sie sich bitte an den Support. RuntimeError: " + e + "SpiderRates-Meldung: " + value, "Hotel-Spider - Fehlermeldung!");
                         CloseApplication();
                     }
                 }
             }
-            return soapResult3;
+            return value;
         }
 
         // removes the first line of the file
