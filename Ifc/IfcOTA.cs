@@ -208,7 +208,7 @@ namespace Ifc
         /// <param name="xmlString">Enthaelt die zu parsende XML.</param>
         /// <param name="logFile">Pfad der Fehlerlogdatei.</param>
         /// <returns>Gibt die umgewandelte XML als String zurück.</returns>
-        public static string ParseRatePlanXML_2(string xmlString, string logFile)
+        public static string ParseRatePlanDetailsXML(string xmlString, string logFile)
         {
             StringBuilder sb = new StringBuilder();
             Boolean isDescription = false;
@@ -225,7 +225,7 @@ namespace Ifc
             // reset per product.
             string baseRatPlanCode = string.Empty;
             string amount = string.Empty;
-            string plus_nummer = string.Empty;
+            string adjustUpIndicator = string.Empty;
             string percent = string.Empty;
             string RateTierDescription = string.Empty;
             string RateDescription = string.Empty;
@@ -305,7 +305,7 @@ namespace Ifc
                                                 amount = reader.Value;
                                                 break;
                                             case "AdjustUpIndicator":
-                                                plus_nummer = reader.Value;
+                                                adjustUpIndicator = reader.Value;
                                                 break;
                                             case "AdjustedPercentage":
                                                 percent = reader.Value;
@@ -364,7 +364,7 @@ namespace Ifc
                                                 writer.WriteEndElement();
 
                                                 writer.WriteStartElement("Eingest_Up_Indikator");
-                                                writer.WriteString(plus_nummer);
+                                                writer.WriteString(adjustUpIndicator);
                                                 writer.WriteEndElement();
 
                                                 writer.WriteStartElement("Prozent_Einstellung");
@@ -435,7 +435,7 @@ namespace Ifc
             // is 31. Any counter or configured limit above 31 throws an IndexOutOfRangeException,
             // which is caught below and ends the conversion with an empty string.
             string[] romanNumbers = new string[] { "Null", "I", "II", "III", "IV", "V", "VI", "VII", "VIII", "IX", "X", "XI", "XII", "XIII", "XIV", "XV", "XVI", "XVII", "XVIII", "XIX", "XX", "XXI", "XXII", "XXIII", "XXIV", "XXV", "XXVI", "XXVII", "XXVIII", "XXIX", "XXX", "XXXI" };
-            bool isGGA = false;
+            bool isGuestCount = false;
             bool isRoomDescription = false;
             bool isComment = false;
             bool isSpecialRequest = false;
@@ -657,23 +657,23 @@ namespace Ifc
                                                 writer.WriteEndElement();
                                                 break;
                                             // AmountAfterTax is routed by context. Directly after
-                                            // a GuestCount "Count" attribute (isGGA) it is the
+                                            // a GuestCount "Count" attribute (isGuestCount) it is the
                                             // room total _TAZ. Inside ResGlobalInfo it is the
                                             // reservation total. Otherwise it is the amount of the
                                             // current rate slot _DZ.
                                             case "AmountAfterTax":
-                                                if (isGGA)
+                                                if (isGuestCount)
                                                 {
                                                     writer.WriteStartElement(romanNumbers[IndexRoomID] + "_TAZ");
                                                     writer.WriteString(reader.Value);
                                                     writer.WriteEndElement();
-                                                    // Clearing isGGA makes only the first AmountAfterTax
+                                                    // Clearing isGuestCount makes only the first AmountAfterTax
                                                     // after the guest count the room total. Clearing
                                                     // isRoomStay sends later Duration, Start and End
                                                     // attributes to the ResGlobalInfo branches or drops
                                                     // them.
                                                     isRoomStay = false;
-                                                    isGGA = false;
+                                                    isGuestCount = false;
                                                 }
                                                 else if (isResGlobalInfo)
                                                 {
@@ -710,7 +710,7 @@ namespace Ifc
                                                 writer.WriteEndElement();
                                                 // This flag is what routes the next AmountAfterTax
                                                 // to the room total.
-                                                isGGA = true;
+                                                isGuestCount = true;
                                                 break;
                                             // Duration, Start and End exist both per room stay and
                                             // for the whole reservation. Values are written only
@@ -1190,11 +1190,10 @@ namespace Ifc
         /// <returns>Gibt true oder false zurueck.</returns>
         public static bool ReceiveReservations(string tableColumns, string logFile)
         {
-            // mPath is the target folder of the CSV and database files, while ifcPath holds the
+            // dlPath is the target folder of the CSV and database files, while ifcPath holds the
             // temporary files.
-            string mPath = IfcDBF.DLPath(IfcSettings.localPath);
-            string response = null;
-            response = IfcNet.SendRQandGetRS(IfcOTAMessage.OTA_ReadRQ(), IfcSettings.otaURL + "OTA_HotelResNotif.php", logFile);
+            string dlPath = IfcDBF.DLPath(IfcSettings.localPath);
+            string response = IfcNet.SendRQandGetRS(IfcOTAMessage.OTA_ReadRQ(), IfcSettings.otaURL + "OTA_HotelResNotif.php", logFile);
             IfcLog.WriteLog(logFile, "Reservierungen abfragen.");
             // Both checks must pass. Any other result of RSSuccess, or a response without a
             // HotelReservations element, makes the method return false without writing files.
@@ -1209,7 +1208,7 @@ namespace Ifc
                 if (reservationsXML.Equals(""))
                     return false;
                 File.WriteAllText(IfcSettings.ifcPath + "Reservations.xml", reservationsXML);
-                if (File.Exists(mPath + "reserv_S.csv"))
+                if (File.Exists(dlPath + "reserv_S.csv"))
                 {
                     // Commas in the data are replaced by semicolons before the CSV conversion, so
                     // a value cannot split into extra columns.
@@ -1218,15 +1217,15 @@ namespace Ifc
                     // existing reserv_S.csv without a second header.
                     var lines = File.ReadAllLines(IfcSettings.ifcPath + "reserv_B.csv").Skip(1);
                     File.WriteAllLines(IfcSettings.ifcPath + "reserv_B.csv", lines);
-                    string bufferReservations1 = File.ReadAllText(IfcSettings.ifcPath + "reserv_B.csv").TrimEnd();
-                    IfcLog.WriteDataLog(bufferReservations1, "Reservations", logFile);
-                    IfcLog.WriteLog(logFile, "Es sind folgende Reservierungen eingetroffen:" + Environment.NewLine + bufferReservations1);
+                    string newReservations = File.ReadAllText(IfcSettings.ifcPath + "reserv_B.csv").TrimEnd();
+                    IfcLog.WriteDataLog(newReservations, "Reservations", logFile);
+                    IfcLog.WriteLog(logFile, "Es sind folgende Reservierungen eingetroffen:" + Environment.NewLine + newReservations);
                     IfcLog.WriteLog(logFile, "Eingetroffene Reservierungen wurden bearbeitet.");
-                    using (StreamWriter sw = File.AppendText(mPath + "reserv_S.csv"))
+                    using (StreamWriter sw = File.AppendText(dlPath + "reserv_S.csv"))
                     {
                         // The rows are appended after the existing content of reserv_S.csv, so
                         // earlier reservations are kept.
-                        sw.WriteLine(bufferReservations1);
+                        sw.WriteLine(newReservations);
                     }
                     File.Delete(IfcSettings.ifcPath + "reserv_B.csv");
                 }
@@ -1235,12 +1234,12 @@ namespace Ifc
                     // When reserv_S.csv does not exist yet, it is created with its header line.
                     // The header-less copy in reserv_B.csv is used only for the log and is deleted
                     // afterwards.
-                    IfcXML.XmlToCSV(File.ReadAllText(IfcSettings.ifcPath + "Reservations.xml").Replace(',', ';'), mPath + "reserv_S.csv", false);
-                    var lines = File.ReadAllLines(mPath + "reserv_S.csv").Skip(1);
+                    IfcXML.XmlToCSV(File.ReadAllText(IfcSettings.ifcPath + "Reservations.xml").Replace(',', ';'), dlPath + "reserv_S.csv", false);
+                    var lines = File.ReadAllLines(dlPath + "reserv_S.csv").Skip(1);
                     File.WriteAllLines(IfcSettings.ifcPath + "reserv_B.csv", lines);
-                    string bufferReservations1 = File.ReadAllText(IfcSettings.ifcPath + "reserv_B.csv").TrimEnd();
-                    IfcLog.WriteDataLog(bufferReservations1, "Reservations", logFile);
-                    IfcLog.WriteLog(logFile, "Es sind folgende Reservierungen eingetroffen:" + Environment.NewLine + bufferReservations1);
+                    string newReservations = File.ReadAllText(IfcSettings.ifcPath + "reserv_B.csv").TrimEnd();
+                    IfcLog.WriteDataLog(newReservations, "Reservations", logFile);
+                    IfcLog.WriteLog(logFile, "Es sind folgende Reservierungen eingetroffen:" + Environment.NewLine + newReservations);
                     IfcLog.WriteLog(logFile, "Eingetroffene Reservierungen wurden bearbeitet.");
                     File.Delete(IfcSettings.ifcPath + "reserv_B.csv");
                 }
@@ -1256,13 +1255,13 @@ namespace Ifc
                     // The table is created from the column line of reserv_S.csv, so the CSV must
                     // exist first. When it is missing the method returns false and ResCon is not
                     // started.
-                    if (!File.Exists(mPath + "reserv_S.dbf"))
+                    if (!File.Exists(dlPath + "reserv_S.dbf"))
                     {
                         //Checken ob schon Reservierungen vorliegen.
-                        if (File.Exists(mPath + "reserv_S.csv"))
+                        if (File.Exists(dlPath + "reserv_S.csv"))
                         {
-                            string line = IfcTools.GetColumns(mPath + "reserv_S.csv", logFile);
-                            IfcDBF.CreateDBFTableOleDb(mPath, "reserv_S", line, logFile);
+                            string line = IfcTools.GetColumns(dlPath + "reserv_S.csv", logFile);
+                            IfcDBF.CreateDBFTableOleDb(dlPath, "reserv_S", line, logFile);
                         }
                         else
                         {
@@ -1271,12 +1270,12 @@ namespace Ifc
                         }
                     }
                     //Write DataSet (ds) into reserv_S.dbf
-                    if (File.Exists(mPath + "reserv_S.csv"))
+                    if (File.Exists(dlPath + "reserv_S.csv"))
                     {
                         // The header line of reserv_S.csv is passed along to map the DataSet
                         // columns to the table.
-                        String line = File.ReadLines(mPath + "reserv_S.csv").First();
-                        IfcDBF.DataSetIntoDBF(mPath, "reserv_S", ds, line, logFile);
+                        String line = File.ReadLines(dlPath + "reserv_S.csv").First();
+                        IfcDBF.DataSetIntoDBF(dlPath, "reserv_S", ds, line, logFile);
                     }
                     else
                     {

@@ -55,12 +55,12 @@ namespace HotelIfc.Tests
         }
 
         [Fact]
-        public void ParseRatePlanXML_2_WritesTheRowAtIsRoom()
+        public void ParseRatePlanDetailsXML_WritesTheRowAtIsRoom()
         {
             string xml = "<RatePlan RatePlanCode=\"BAR\" Start=\"2027-01-01\" End=\"2027-12-31\" CurrencyCode=\"EUR\">"
                 + "<RateDescription><Text>Standard</Text></RateDescription><Description><Text>Tagespreis</Text></Description>"
                 + "<SellableProduct InvCode=\"DZ\" InvType=\"ROOM\" IsRoom=\"true\"><GuestRoom><Description><Text>Doppelzimmer</Text></Description></GuestRoom></SellableProduct></RatePlan>";
-            DataRow row = TestSupport.Table(IfcOTA.ParseRatePlanXML_2(xml, "unused.log")).Rows[0];
+            DataRow row = TestSupport.Table(IfcOTA.ParseRatePlanDetailsXML(xml, "unused.log")).Rows[0];
             Assert.Equal("true", row["Ist_Zimmer"]);
             Assert.Equal("DZ", row["ZimmerID"]);
             Assert.Equal("2027-12-31", row["bis"]);
