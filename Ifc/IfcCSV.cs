@@ -52,10 +52,8 @@ namespace Ifc
         /// </summary>
         private static string ChangeDateFormat(string date)
         {
-            string newDate = "";
             string[] items = date.Split(new char[] { '.' });
-            newDate = items[2] + "-" + items[1] + "-" + items[0];
-            return newDate;
+            return items[2] + "-" + items[1] + "-" + items[0];
         }
         #endregion               
 
@@ -319,9 +317,9 @@ namespace Ifc
             dsFromXml.ReadXml(tempXML + "_TEMP.xml");
             // The transformed table is handed to UpdateAvailSData together with the three choose
             // values, and the whole returned table is serialized.
-            DataTable dsAvailS = IfcDBF.UpdateAvailSData(dsFromXml.Tables[0], chooseA, chooseB, chooseC);
+            DataTable availS = IfcDBF.UpdateAvailSData(dsFromXml.Tables[0], chooseA, chooseB, chooseC);
             System.IO.StringWriter sWriter = new System.IO.StringWriter();
-            dsAvailS.WriteXml(sWriter);
+            availS.WriteXml(sWriter);
             messageXML = sWriter.ToString();
             return messageXML;
         }

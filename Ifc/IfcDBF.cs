@@ -34,7 +34,6 @@ namespace Ifc
         /// </example>
         public static string DLPath(string hoResConfigPath)
         {
-            int z = 0;
             string zielVerzeichnis = null;
             string[] teile = null;
 
@@ -55,7 +54,6 @@ namespace Ifc
                     // '=' are kept.
                     zielVerzeichnis = teile[1] + "\\";
                 }
-                z++;
             }
             // Close the file
             meinStreamReader.Close();
@@ -76,7 +74,6 @@ namespace Ifc
         /// </example>
         public static string DBFPath(string hoResConfigPath)
         {
-            int z = 0;
             string zielVerzeichnis = null;
             string[] teile = null;
 
@@ -94,7 +91,6 @@ namespace Ifc
                 {
                     zielVerzeichnis = teile[1] + "\\dbf\\";
                 }
-                z++;
             }
             // Close the file
             meinStreamReader.Close();
@@ -213,7 +209,7 @@ namespace Ifc
             string[] vonPZeit = null;
             // "von" is added as a string column so that dates are stored as "yyyy-MM-dd" text. The
             // day is then element [2] after splitting on '-'.
-            DataColumn c = dt.Columns.Add("von", typeof(System.String));
+            dt.Columns.Add("von", typeof(System.String));
             // Columns coming from the provider may be read-only, so they are unlocked before
             // trimming and overwriting, and locked again at the end.
             foreach (DataColumn dc in dt.Columns)
@@ -236,12 +232,11 @@ namespace Ifc
             // Spalte: Datum aus DataTable entfernen
             dt.Columns.Remove("datum");
 
-            DataColumn neu = dt.Columns.Add("bis", typeof(System.String));
+            dt.Columns.Add("bis", typeof(System.String));
 
-            System.Data.DataTable dtNew = new System.Data.DataTable();
             // dtNew is the same object as dt, not a copy. All merges and deletes change the
             // caller's table.
-            dtNew = dt;
+            System.Data.DataTable dtNew = dt;
 
             // Throws IndexOutOfRangeException on an empty table. The first row starts its own
             // range.
@@ -579,10 +574,8 @@ namespace Ifc
         public static string ReadOleDbAsXML(string qStrAvail, string elementName, string logFile, string chooseA, string chooseB, string chooseC)
         {
             string strXML = "";
-            System.Data.DataSet ds = new System.Data.DataSet();
-
             // Always reads from IfcSettings.ifcDLFolder, whatever folder the query was built for.
-            ds = ReadOleDbTable(IfcSettings.ifcDLFolder, qStrAvail, logFile);
+            System.Data.DataSet ds = ReadOleDbTable(IfcSettings.ifcDLFolder, qStrAvail, logFile);
 
             // A failed query or an empty result is logged and returns "" rather than an empty XML
             // document.
@@ -620,10 +613,8 @@ namespace Ifc
         public static string ReadOleDbAsXML(string qStr, string elementName, string logFile)
         {
             string strXML = "";
-            DataSet ds = new DataSet();
-
             // Reads from the program's base folder. The query must name tables found there.
-            ds = ReadOleDbTable(AppDomain.CurrentDomain.BaseDirectory, qStr, logFile);
+            DataSet ds = ReadOleDbTable(AppDomain.CurrentDomain.BaseDirectory, qStr, logFile);
 
             if (ds == null || ds.Tables[0].Rows.Count == 0)
             {
@@ -646,9 +637,7 @@ namespace Ifc
         public static string ReadOleDbAsXML(string qStr, string dbfDirectory, string elementName, string logFile)
         {
             string strXML = "";
-            DataSet ds = new DataSet();
-
-            ds = ReadOleDbTable(dbfDirectory, qStr, logFile);
+            DataSet ds = ReadOleDbTable(dbfDirectory, qStr, logFile);
 
             if (ds == null || ds.Tables[0].Rows.Count == 0)
             {

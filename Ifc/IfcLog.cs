@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Linq;
-using Ifc;
 
 namespace Ifc
 {
@@ -25,7 +24,7 @@ namespace Ifc
                 strWr = new StreamWriter(logFile, true);
                 // The line is "<local time> : <source>; <message>". The time uses the current
                 // culture's format.
-                strWr.WriteLine(DateTime.Now.ToString() + " : " + exception.Source.ToString().Trim() + "; " + exception.Message.ToString().Trim());
+                strWr.WriteLine(DateTime.Now.ToString() + " : " + exception.Source.Trim() + "; " + exception.Message.Trim());
                 strWr.Flush();
                 strWr.Close();
             }
@@ -115,17 +114,17 @@ namespace Ifc
             if (!System.IO.Directory.Exists(basePath))
                 System.IO.Directory.CreateDirectory(basePath);
 
-            string year = basePath + fileName + "_" + today.Year + "\\";
-            if (!System.IO.Directory.Exists(year))
-                System.IO.Directory.CreateDirectory(year);
+            string yearFolder = basePath + fileName + "_" + today.Year + "\\";
+            if (!System.IO.Directory.Exists(yearFolder))
+                System.IO.Directory.CreateDirectory(yearFolder);
 
             // The month is not zero-padded. Example: March 2024 gives "Rooms_2024-3.csv", so file
             // names do not sort by month.
-            string month = fileName + "_" + today.Year + "-" + today.Month;
+            string monthFile = fileName + "_" + today.Year + "-" + today.Month;
 
             // The header is written only when the monthly file is new. Unknown fileName values get
             // no header.
-            if (!File.Exists(year + month + ".csv"))
+            if (!File.Exists(yearFolder + monthFile + ".csv"))
             {
                 switch (fileName)
                 {
@@ -148,7 +147,7 @@ namespace Ifc
             }
             try
             {
-                using (StreamWriter strWr = File.AppendText(year + month + ".csv"))
+                using (StreamWriter strWr = File.AppendText(yearFolder + monthFile + ".csv"))
                 {
                     // WriteLine adds a line end after csvString, so csvString itself should not
                     // end with one.
@@ -179,28 +178,28 @@ namespace Ifc
                 // on the 1st.
                 if (!IfcSettings.logFileActualMonth.Equals(today.Month.ToString()))
                 {
-                    short Year = Int16.Parse(today.Year.ToString());
-                    short Month = Int16.Parse(today.Month.ToString());
+                    int archiveYear = today.Year;
+                    int archiveMonth = today.Month;
 
                     IfcSettings.logFileActualMonth = today.Month.ToString();
                     // The archive is named after the month just ended. Example: January 2024
                     // archives as "_2023-12".
-                    if (Month == 1)
+                    if (archiveMonth == 1)
                     {
-                        Month = 12;
-                        Year--;
+                        archiveMonth = 12;
+                        archiveYear--;
                     }
                     else
-                        Month--;
+                        archiveMonth--;
 
                     if (!System.IO.Directory.Exists(ifcFolder + "log\\"))
                         System.IO.Directory.CreateDirectory(ifcFolder + "log\\");
 
-                    string year = ifcFolder + "log\\" + fileName + "_" + Year + "\\";
-                    if (!System.IO.Directory.Exists(year))
-                        System.IO.Directory.CreateDirectory(year);
+                    string yearFolder = ifcFolder + "log\\" + fileName + "_" + archiveYear + "\\";
+                    if (!System.IO.Directory.Exists(yearFolder))
+                        System.IO.Directory.CreateDirectory(yearFolder);
 
-                    string backupLogFile = year + fileName + "_" + Year + "-" + Month + ".Log";
+                    string backupLogFile = yearFolder + fileName + "_" + archiveYear + "-" + archiveMonth + ".Log";
                     // An existing archive is never overwritten. The live log then keeps growing
                     // into the new month.
                     if (!File.Exists(backupLogFile))
@@ -237,8 +236,7 @@ namespace Ifc
                 string str = lines[lines.Length - minusLastLines];
                 if (str.Contains(","))
                 {
-                    string[] words = null;
-                    words = str.Split(new char[] { ',' });
+                    string[] words = str.Split(new char[] { ',' });
                     // Needs at least three fields even when the requested columns are lower.
                     // Columns beyond the field count throw.
                     if (words.Length > 2)
@@ -264,8 +262,7 @@ namespace Ifc
                 // An empty file throws InvalidOperationException from Last(), and a last line with
                 // fewer than three fields throws IndexOutOfRangeException.
                 string lastLine = File.ReadLines(logFile).Last();
-                string[] words = null;
-                words = lastLine.Split(new char[] { ',' });
+                string[] words = lastLine.Split(new char[] { ',' });
                 if (words[1].Trim().Equals(status) & words[2].Trim().Equals(message))
                 {
                     string[] lines = File.ReadAllLines(logFile);
@@ -285,8 +282,7 @@ namespace Ifc
             if (File.Exists(logFile))
             {
                 string lastLine = File.ReadLines(logFile).Last();
-                string[] words = null;
-                words = lastLine.Split(new char[] { ',' });
+                string[] words = lastLine.Split(new char[] { ',' });
                 if (words[1].Trim().Equals(status) & words[2].Trim().Equals(message))
                 {
                     string[] lines = File.ReadAllLines(logFile);

@@ -72,8 +72,7 @@ namespace Ifc
                 WebResponse response = request.GetResponse();
                 Stream dataStream = response.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream);
-                string responseFromUri = reader.ReadToEnd();
-                strXML = responseFromUri;
+                strXML = reader.ReadToEnd();
 
                 reader.Close();
                 response.Close();
@@ -143,8 +142,7 @@ namespace Ifc
 
                 Stream dataStream = response.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream);
-                string responseFromUri = reader.ReadToEnd();
-                strXML = responseFromUri;
+                strXML = reader.ReadToEnd();
                 reader.Close();
                 response.Close();
             }
@@ -230,7 +228,7 @@ namespace Ifc
             {
                 // Only checks that the name resolves. checkSite must be a host name, not a URL,
                 // and reachability of the site is not tested.
-                IPHostEntry host = Dns.GetHostEntry(checkSite);
+                Dns.GetHostEntry(checkSite);
                 return true;
             }
             catch

@@ -60,8 +60,8 @@ namespace Ifc
         public static string Password()
         {
             var date = DateTime.Now;
-            var year = int.Parse(date.Year.ToString());
-            var month = int.Parse(date.Month.ToString());
+            var year = date.Year;
+            var month = date.Month;
             // Subtracts the month from the year, so March 2024 gives "2021".
             var password = year - month;
             return password.ToString();
@@ -146,8 +146,6 @@ namespace Ifc
 
         public static void RemoveLineFromTxtFile(string fileName, int lineNumber)
         {
-            var lineToRemove = lineNumber;
-
             int lineCounter = 0;
             string line;
             var file = new StreamReader(fileName);
@@ -157,7 +155,7 @@ namespace Ifc
             {
 
                 //If the current line number is equal to the line to remove, skip the line.
-                if ((++lineCounter).Equals(lineToRemove))
+                if ((++lineCounter).Equals(lineNumber))
                     continue;
                 fileContent = fileContent + line + Environment.NewLine;
             }
