@@ -46,7 +46,7 @@ namespace HotelIfc.Tests
         }
 
         [Fact]
-        public void RateCodes_001_CreateAndFillRatesS()
+        public void RateCodes_IfcSettings_CreateAndFillRatesS()
         {
             string dbf = TestSupport.Pms() + "dbf/";
             IfcSettings.CreateDBFTableOleDb(dbf);

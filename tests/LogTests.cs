@@ -10,7 +10,7 @@ namespace HotelIfc.Tests
     public class LogTests
     {
         [Fact]
-        public void RepeatedStatus_001_FoldedIntoOneFreshLine()
+        public void RepeatedStatus_IfcSettings_FoldedIntoOneFreshLine()
         {
             string log = TestSupport.Pms() + "spider.Log";
             IfcSettings.WriteLog(log, "Error, Keine Verbindung");
